@@ -17,8 +17,9 @@ namespace HX_Load
             if (txtHPsd.Text.Trim() == "<UPLOAD_PASSWORD>")
             {
                 isOK = 1;
-                // Hiding the form ends ShowDialog, and the caller can still read isOK.
-                this.Visible = false;
+                // Closing a form shown by ShowDialog ends the dialog without disposing it, so the
+                // caller can still read isOK. (Mono leaves the caller disabled when it is hidden.)
+                this.Close();
             }
             else
             {
@@ -29,7 +30,7 @@ namespace HX_Load
         private void cmdCancel_Click(object sender, EventArgs e)
         {
             isOK = 0;
-            this.Visible = false;
+            this.Close();
         }
     }
 }
