@@ -1,0 +1,32 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace HX_Load.Tests
+{
+    public class ClsFileTests
+    {
+        [Fact]
+        public void FileStoredByIdComesBackWhole()
+        {
+            using (WorkDir dir = new WorkDir())
+            {
+                new ClsSqlHelper().RunProc("create table FileById (HInterID bigint, HEntryID int, FFile image, FPath nvarchar(255))");
+                // Larger than one packet, so it goes in several.
+                byte[] bytes = Enumerable.Range(0, 20000).Select(n => (byte)(n * 7)).ToArray();
+                string source = Path.Combine(dir.Folder, "source.bin"), copy = Path.Combine(dir.Folder, "copy.bin");
+                File.WriteAllBytes(source, bytes);
+                ClsFile file = new ClsFile(WorkDir.Server, "HXErp", WorkDir.User, WorkDir.Password);
+                string sErr = "";
+
+                Assert.True(file.Insert_File("FileById", "HInterID,HEntryID,FFile,FPath", 7, 1, source, ref sErr), sErr);
+                file.Get_File("select FFile from FileById", "FFile", copy);
+                Assert.Equal(bytes, File.ReadAllBytes(copy));
+                Assert.Equal(source, new ClsSqlHelper().RunProcReturn("select FPath from FileById", "t").Tables[0].Rows[0]["FPath"]);
+
+                Assert.False(file.Insert_File("FileById", "HInterID,HEntryID,FFile,FPath", 7, 2, dir.Folder + "/none.bin", ref sErr));
+                Assert.Contains("none.bin", sErr);
+            }
+        }
+    }
+}
