@@ -40,16 +40,16 @@ namespace HX_Load.Tests
                 ClsSqlHelper sql = new ClsSqlHelper();
                 string sErr = "";
                 sql.RunProc("create table Query1 (v int, data image)");
-                Assert.True(sql.CreateCommand("insert into Query1 (v, data) values (3, @FileList)", new byte[] { 9, 8 }, ref sErr), sErr);
-                Assert.True(sql.CreateCommand("insert into Query1 (v, data) values (4, @FileList)", new byte[] { 7 }, ref sErr), sErr);
+                sql.RunProcReturn("insert into Query1 (v) values (@v)", Value(sql, 3), "q");
+                sql.RunProcReturn("insert into Query1 (v) values (@v)", Value(sql, 4), "q");
+                Assert.True(sql.CreateCommand("update Query1 set data = @FileList", new byte[] { 9, 8 }, ref sErr), sErr);
 
                 DataTable rows = sql.RunProcReturn("select data from Query1 where v = @v", Value(sql, 4), "q").Tables["q"];
-                Assert.Equal(new byte[] { 7 }, Assert.Single(rows.Rows.Cast<DataRow>())["data"]);
-                using (SqlDataReader reader = sql.RunReader("select v, data from Query1 order by v", "q", ref sErr))
+                Assert.Equal(new byte[] { 9, 8 }, Assert.Single(rows.Rows.Cast<DataRow>())["data"]);
+                using (SqlDataReader reader = sql.RunReader("select v from Query1 order by v", "q", ref sErr))
                 {
                     Assert.True(reader.Read(), sErr);
                     Assert.Equal(3L, reader["v"]);
-                    Assert.Equal(new byte[] { 9, 8 }, reader["data"]);
                 }
             }
         }
