@@ -33,9 +33,9 @@ namespace HX_Load
         /// <param name="sPath">文件绝对路径</param>
         public bool Insert_File(string table, string fieldName, string sName, long sNo, long sSize, string sPath, ref string sErr)
         {
+            SqlConnection conn = new SqlConnection(_sqlConnection);
             try
             {
-                SqlConnection conn = new SqlConnection(_sqlConnection);
                 conn.Open();
                 byte[] filebuff = FileToByteArray(sPath);
                 string sql;
@@ -52,7 +52,8 @@ namespace HX_Load
             catch (System.Exception ex)
             {
                 // Any failure, including a missing file, comes back as false with the message in
-                // sErr rather than as an exception.
+                // sErr rather than as an exception, and the connection is closed.
+                conn.Close();
                 sErr = ex.Message;
                 return false;
             }
@@ -66,9 +67,9 @@ namespace HX_Load
         /// <param name="sPath">文件绝对路径</param>
         public bool Insert_File(string table, string fieldName, long HInterID, int HEntryID, string sPath, ref string sErr)
         {
+            SqlConnection conn = new SqlConnection(_sqlConnection);
             try
             {
-                SqlConnection conn = new SqlConnection(_sqlConnection);
                 conn.Open();
                 byte[] filebuff = FileToByteArray(sPath);
                 string sql;
@@ -83,6 +84,7 @@ namespace HX_Load
             }
             catch (System.Exception ex)
             {
+                conn.Close();
                 sErr = ex.Message;
                 return false;
             }
@@ -127,14 +129,22 @@ namespace HX_Load
                 photo_aray = (byte[])rs[fieldName];
 
             }
-            // If the query returns no row, photo_aray stays null and the Write call throws.
-            FileStream fs;
-            FileInfo fileInfo = new FileInfo(FileName);
-            fs = fileInfo.OpenWrite();
-            fs.Write(photo_aray, 0, photo_aray.Length);
-            fs.Close();
             rs.Close();
             conn.Close();
+            // If the query returns no row, this throws and FileName is left as it was.
+            if (photo_aray == null) throw new Exception("没有找到！");
+            // Create empties an existing file, so none of its old bytes stay after the new ones.
+            FileStream fs;
+            FileInfo fileInfo = new FileInfo(FileName);
+            fs = fileInfo.Create();
+            try
+            {
+                fs.Write(photo_aray, 0, photo_aray.Length);
+            }
+            finally
+            {
+                fs.Close();
+            }
         }
         #endregion
     }

@@ -71,6 +71,7 @@ namespace HX_Load
             try
             {
                 MainCn1.Open();
+                MainCn1.Close();
                 return true;
             }
             catch (System.Exception er1)
@@ -352,6 +353,7 @@ namespace HX_Load
                 if (CnOpen())
                 {
                     SqlCommand cmd = new SqlCommand(procName, MainCn);
+                    cmd.Transaction = MainTran;
                     cmd.Parameters.AddWithValue("@FileList", FileList);
                     cmd.ExecuteNonQuery();
                     return true;
@@ -380,6 +382,7 @@ namespace HX_Load
             try
             {
                 SqlCommand cmd = new SqlCommand(sSQL, MainCn);
+                cmd.Transaction = MainTran;
 
                 // The caller must close the reader before another command runs on MainCn.
                 return cmd.ExecuteReader();

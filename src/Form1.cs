@@ -29,6 +29,8 @@ namespace HX_Load
         {
             FrmPsd oPsd = new FrmPsd();
             oPsd.ShowDialog();
+            // isOK is a plain field, so it can still be read after Dispose.
+            oPsd.Dispose();
             if (oPsd.isOK == 1)
             {
                 string sName = "", sTablename = "";
@@ -47,7 +49,8 @@ namespace HX_Load
                 for (int f = 1; f <= i; f++)
                 {
                     sName = ClsIni.ReadIni("UpDateItems", "ItemID" + f.ToString(), ClsPub.AppPath + "\\UpDatePrj.ini");
-                    LoadData(sName, sTablename);
+                    // A file that is not stored ends the upload before the version is saved.
+                    if (!LoadData(sName, sTablename)) return;
                 }
 
                 MessageBox.Show("上传成功！");
@@ -63,7 +66,7 @@ namespace HX_Load
             }
 
         }
-        private void LoadData(string sName, string sTablename)
+        private bool LoadData(string sName, string sTablename)
         {
             string sAPath = "";
             long HmID = 0;
@@ -74,12 +77,14 @@ namespace HX_Load
 
             HmID = ClsPub.isLong(txtNo.Text);
             FileInfo fileInfo = new FileInfo(sAPath);
-            // A missing file throws here, before Insert_File's own error handling.
-            i = fileInfo.Length;
-            oFile.Insert_File(sTablename, "FName,FNumber,FFile,FFileSize", sName, HmID, i, sAPath, ref sErr);
-
-
-
+            // A missing file is left to Insert_File, which reports it in sErr.
+            i = fileInfo.Exists ? fileInfo.Length : 0;
+            if (!oFile.Insert_File(sTablename, "FName,FNumber,FFile,FFileSize", sName, HmID, i, sAPath, ref sErr))
+            {
+                MessageBox.Show("上传失败！" + sErr);
+                return false;
+            }
+            return true;
         }
 
         private void Form1_Load(object sender, EventArgs e)

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -20,7 +21,12 @@ namespace HX_Load.Tests
                 string sErr = "";
 
                 Assert.True(file.Insert_File("FileById", "HInterID,HEntryID,FFile,FPath", 7, 1, source, ref sErr), sErr);
+                // An older, longer file of the same name is replaced whole.
+                File.WriteAllBytes(copy, new byte[30000]);
                 file.Get_File("select FFile from FileById", "FFile", copy);
+                Assert.Equal(bytes, File.ReadAllBytes(copy));
+                // No stored row is an error, and the file on disk stays as it was.
+                Assert.Equal("没有找到！", Assert.Throws<Exception>(() => file.Get_File("select FFile from FileById where HEntryID = 9", "FFile", copy)).Message);
                 Assert.Equal(bytes, File.ReadAllBytes(copy));
                 Assert.Equal(source, new ClsSqlHelper().RunProcReturn("select FPath from FileById", "t").Tables[0].Rows[0]["FPath"]);
 

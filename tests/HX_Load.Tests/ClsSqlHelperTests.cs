@@ -19,15 +19,20 @@ namespace HX_Load.Tests
             using (new WorkDir())
             {
                 ClsSqlHelper sql = new ClsSqlHelper();
-                sql.RunProc("create table Tran1 (v int)");
+                string sErr = "";
+                sql.RunProc("create table Tran1 (v int, data image)");
                 sql.BeginTran();
                 sql.RunProcReturn("insert into Tran1 (v) values (@v)", Value(sql, 1), "t");
                 sql.RollBack();
                 sql.BeginTran();
                 sql.RunProcReturn("insert into Tran1 (v) values (@v)", Value(sql, 2), "t");
+                // The byte-array command and the reader join the open transaction.
+                Assert.True(sql.CreateCommand("update Tran1 set data = @FileList", new byte[] { 7 }, ref sErr), sErr);
+                using (SqlDataReader reader = sql.RunReader("select v from Tran1", "t", ref sErr))
+                    Assert.True(reader.Read(), sErr);
                 sql.Commit();
-                DataTable rows = sql.RunProcReturn("select v from Tran1", "Tran1").Tables["Tran1"];
-                Assert.Equal(new object[] { 2L }, rows.Rows[0].ItemArray);
+                DataTable rows = sql.RunProcReturn("select v, data from Tran1", "Tran1").Tables["Tran1"];
+                Assert.Equal(new object[] { 2L, new byte[] { 7 } }, rows.Rows[0].ItemArray);
                 Assert.Equal(1, rows.Rows.Count);
             }
         }

@@ -120,6 +120,25 @@ namespace HX_Load.Tests
         }
 
         [Fact]
+        public void FailedUploadIsReportedAndTheVersionKept()
+        {
+            using (WorkDir dir = Prepared())
+            using (Form1 form = new Form1())
+            using (Dialogs dialogs = new Dialogs(Password("<UPLOAD_PASSWORD>")))
+            {
+                dir.Write("UpDatePrj.ini", "[UpDateCounts]\nCounts=2\nLastUpdateID=41\n[UpDateItems]\nItemID1=a.txt\nItemID2=none.txt\n");
+                form.Show();
+                form.Controls["txtNo"].Text = "42";
+                ((Button)form.Controls["button1"]).PerformClick();
+
+                Assert.StartsWith("上传失败！", Assert.Single(dialogs.Messages));
+                Assert.Contains("none.txt", dialogs.Messages[0]);
+                Assert.False(form.IsDisposed);
+                Assert.Equal("41", ClsIni.ReadIni("UpDateCounts", "LastUpdateID", dir.Folder + "\\UpDatePrj.ini"));
+            }
+        }
+
+        [Fact]
         public void WrongPasswordAndCancelChangeNothing()
         {
             using (WorkDir dir = Prepared())
