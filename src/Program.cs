@@ -15,7 +15,6 @@ namespace HX_Load
             // AppPath is the working directory, so both ini files are looked up wherever the tool
             // is started from.
             ClsPub.AppPath = Environment.CurrentDirectory;
-            ClsPub.AppPath = Environment.CurrentDirectory;
 
             Application.Run(new Form1 ());
         }
