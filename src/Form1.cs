@@ -10,9 +10,8 @@ namespace HX_Load
         public string sDataBase = "";
         public string sUser = "";
         public string sPassword = "";
-        ClsIni oIni = new ClsIni();
         ClsCNmaster oCn = new ClsCNmaster();
-        long i = 0;
+        long lCounts = 0;
         public Form1()
         {
             InitializeComponent();
@@ -34,7 +33,6 @@ namespace HX_Load
             if (oPsd.isOK == 1)
             {
                 string sName = "", sTablename = "";
-                ClsIni oDllIni = new ClsIni();
 
                 
                 sTablename = ClsIni.ReadIni("UpDateCounts", "sTableName", ClsPub.AppPath + "\\UpDatePrj.ini");
@@ -46,7 +44,7 @@ namespace HX_Load
                 oCn.RunProc("delete from " + sTablename + "");
                 // Reads keys ItemID1 to ItemIDn, where n is Counts. For example, Counts=3 reads
                 // ItemID1, ItemID2 and ItemID3.
-                for (int f = 1; f <= i; f++)
+                for (int f = 1; f <= lCounts; f++)
                 {
                     sName = ClsIni.ReadIni("UpDateItems", "ItemID" + f.ToString(), ClsPub.AppPath + "\\UpDatePrj.ini");
                     // A file that is not stored ends the upload before the version is saved.
@@ -70,7 +68,7 @@ namespace HX_Load
         {
             string sAPath = "";
             long HmID = 0;
-            long i = 0;
+            long lSize = 0;
             string sErr = "";
             // Item names are relative to AppPath.
             sAPath = ClsPub.AppPath + "\\" + sName;
@@ -78,8 +76,8 @@ namespace HX_Load
             HmID = ClsPub.isLong(txtNo.Text);
             FileInfo fileInfo = new FileInfo(sAPath);
             // A missing file is left to Insert_File, which reports it in sErr.
-            i = fileInfo.Exists ? fileInfo.Length : 0;
-            if (!oFile.Insert_File(sTablename, "FName,FNumber,FFile,FFileSize", sName, HmID, i, sAPath, ref sErr))
+            lSize = fileInfo.Exists ? fileInfo.Length : 0;
+            if (!oFile.Insert_File(sTablename, "FName,FNumber,FFile,FFileSize", sName, HmID, lSize, sAPath, ref sErr))
             {
                 MessageBox.Show("上传失败！" + sErr);
                 return false;
@@ -89,7 +87,7 @@ namespace HX_Load
 
         private void Form1_Load(object sender, EventArgs e)
         {
-            i = ClsPub.isLong(ClsIni.ReadIni("UpDateCounts", "Counts", ClsPub.AppPath + "\\UpDatePrj.ini"));
+            lCounts = ClsPub.isLong(ClsIni.ReadIni("UpDateCounts", "Counts", ClsPub.AppPath + "\\UpDatePrj.ini"));
             txtNo.Text = ClsIni.ReadIni("UpDateCounts", "LastUpdateID", ClsPub.AppPath + "\\UpDatePrj.ini");
 
         }
