@@ -31,7 +31,7 @@ namespace HX_Load
             this.txtNo = new System.Windows.Forms.TextBox();
             this.label1 = new System.Windows.Forms.Label();
             this.button1 = new System.Windows.Forms.Button();
-            this.lblUpdateTxet = new System.Windows.Forms.Label();
+            this.lblUpdateText = new System.Windows.Forms.Label();
             this.SuspendLayout();
             // 
             // txtNo
@@ -60,21 +60,21 @@ namespace HX_Load
             this.button1.UseVisualStyleBackColor = true;
             this.button1.Click += new System.EventHandler(this.button1_Click);
             // 
-            // lblUpdateTxet
+            // lblUpdateText
             // 
-            this.lblUpdateTxet.AutoSize = true;
-            this.lblUpdateTxet.Location = new System.Drawing.Point(19, 101);
-            this.lblUpdateTxet.Name = "lblUpdateTxet";
-            this.lblUpdateTxet.Size = new System.Drawing.Size(191, 12);
-            this.lblUpdateTxet.TabIndex = 3;
-            this.lblUpdateTxet.Text = "正在上传...........    请稍后！";
+            this.lblUpdateText.AutoSize = true;
+            this.lblUpdateText.Location = new System.Drawing.Point(19, 101);
+            this.lblUpdateText.Name = "lblUpdateText";
+            this.lblUpdateText.Size = new System.Drawing.Size(191, 12);
+            this.lblUpdateText.TabIndex = 3;
+            this.lblUpdateText.Text = "正在上传...........    请稍后！";
             // 
             // Form1
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(317, 189);
-            this.Controls.Add(this.lblUpdateTxet);
+            this.Controls.Add(this.lblUpdateText);
             this.Controls.Add(this.button1);
             this.Controls.Add(this.label1);
             this.Controls.Add(this.txtNo);
@@ -95,7 +95,7 @@ namespace HX_Load
         private System.Windows.Forms.TextBox txtNo;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Button button1;
-        private System.Windows.Forms.Label lblUpdateTxet;
+        private System.Windows.Forms.Label lblUpdateText;
         public ClsFile oFile;
     }
 }
