@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Data.SqlClient;
-using System.Windows.Forms;
-using System.Drawing;
 using System.IO;
 
 namespace HX_Load
@@ -116,30 +113,27 @@ namespace HX_Load
         public void Get_File(string sql, string fieldName, string FileName)
         {
 
-            List<Image> images = new List<Image>();
             SqlConnection conn = new SqlConnection(_sqlConnection);
             conn.Open();
             SqlCommand cmd = new SqlCommand(sql, conn);
             SqlDataReader rs = cmd.ExecuteReader();
 
-            byte[] photo_aray = null;
+            byte[] filebuff = null;
 
             if (rs.Read())
             {
-                photo_aray = (byte[])rs[fieldName];
+                filebuff = (byte[])rs[fieldName];
 
             }
             rs.Close();
             conn.Close();
             // If the query returns no row, this throws and FileName is left as it was.
-            if (photo_aray == null) throw new Exception("没有找到！");
+            if (filebuff == null) throw new Exception("没有找到！");
             // Create empties an existing file, so none of its old bytes stay after the new ones.
-            FileStream fs;
-            FileInfo fileInfo = new FileInfo(FileName);
-            fs = fileInfo.Create();
+            FileStream fs = new FileInfo(FileName).Create();
             try
             {
-                fs.Write(photo_aray, 0, photo_aray.Length);
+                fs.Write(filebuff, 0, filebuff.Length);
             }
             finally
             {
