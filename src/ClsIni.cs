@@ -1,4 +1,3 @@
-using System.Data.SqlClient;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -10,7 +9,7 @@ namespace HX_Load
         private static extern long WritePrivateProfileString(string section, string Key, string Val, string filePath);
         [DllImport("kernel32")]
         private static extern int GetPrivateProfileString(string section, string key,
-            string def, StringBuilder retVal, int size, string fielPath);
+            string def, StringBuilder retVal, int size, string filePath);
         /// <summary>
         /// 写ini文件
         /// </summary>
@@ -36,7 +35,7 @@ namespace HX_Load
             // GetPrivateProfileString counts the terminator in its 255 size, so at most 254
             // characters come back. A missing key or file returns "没有找到！".
             StringBuilder temp = new StringBuilder(255);
-            int i = GetPrivateProfileString(section, key, "没有找到！", temp, 255, FileName);
+            GetPrivateProfileString(section, key, "没有找到！", temp, 255, FileName);
             return temp.ToString();
         }
     }
