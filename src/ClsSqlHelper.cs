@@ -227,7 +227,7 @@ namespace HX_Load
         /// <param name="tbName">表名称</param>
         public DataSet RunProcReturn(string procName, SqlParameter[] prams, string tbName)
         {
-            SqlDataAdapter dataAdapter = CreateDataAdaper(procName, prams);
+            SqlDataAdapter dataAdapter = CreateDataAdapter(procName, prams);
 
             // Null only when CnOpen returns false.
             if (dataAdapter == null) return null;
@@ -246,7 +246,7 @@ namespace HX_Load
         }
         public DataSet RunProcReturn(string procName, string tbName)
         {
-            SqlDataAdapter dataAdapter = CreateDataAdaper(procName, null);
+            SqlDataAdapter dataAdapter = CreateDataAdapter(procName, null);
             DataSet dataSet = new DataSet();
             try
             {
@@ -265,7 +265,7 @@ namespace HX_Load
         /// <param name="tbName">表名称</param>
         public DataSet RunProcReturn(string procName, string tbName, ref string sErr)
         {
-            SqlDataAdapter dataAdapter = CreateDataAdaper(procName, null);
+            SqlDataAdapter dataAdapter = CreateDataAdapter(procName, null);
             DataSet dataSet = new DataSet();
             try
             {
@@ -285,7 +285,7 @@ namespace HX_Load
         /// </summary>
         /// <param name="procName">存储过程名</param>
         /// <param name="prams">参数数组</param>
-        private SqlDataAdapter CreateDataAdaper(string procName, SqlParameter[] prams)
+        private SqlDataAdapter CreateDataAdapter(string procName, SqlParameter[] prams)
         {
             if (CnOpen())
             {
